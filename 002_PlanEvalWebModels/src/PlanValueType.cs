@@ -19,5 +19,10 @@ namespace PlanEvalWeb.Models
         Map = 3,
         PlanWiseDiagram = 4,
         Image = 5,
+        FeatureData = 6,
+        Projection = 7,
+        Budget = 8,
+        ParticipationRate = 9,
+        Equation = 10,
     }
 }

@@ -86,7 +86,7 @@ namespace PlanEvalWeb.Controllers {
                 var numPlans = Context.Plans.Count(p => p.Project.Id == node.Project.Id);
                 // Anything other than pairwise (direct scoring or value function) takes one weight
                 // per item, stored with both sides set to the same item.
-                var directPoint = planWt != WeightType.Pairwise;
+                var directPoint = planWt != WeightType.AHP;
                 var expectedNumWeights = calculateExpectedNumWeights(numPlans, directPoint);
 
                 if(!directPoint) {
@@ -105,7 +105,7 @@ namespace PlanEvalWeb.Controllers {
                 
             } else {
                 var numNodes = Context.Nodes.Count(n => n.Parent.Id == node.Id);
-                var directPoint = objectiveWt != WeightType.Pairwise;
+                var directPoint = objectiveWt != WeightType.AHP;
                 var expectedNumWeights = calculateExpectedNumWeights(numNodes, directPoint);
 
                 if(!directPoint) {
@@ -180,7 +180,7 @@ namespace PlanEvalWeb.Controllers {
                 Name = node.Name,
                 NodeId = node.Id,
                 NodesWeights = weights,
-                ValueType = PlanValueType.None,
+                ValueType = PlanValueType.Nodes,
                 ProjectId = node.Project.Id,
                 ProjectName = node.Project.Name,
                 WeightType = node.LeafNode ? node.Project.PlanWeightType : node.Project.ObjectiveWeightType
@@ -196,7 +196,7 @@ namespace PlanEvalWeb.Controllers {
                 // Sorting by id keeps the lower id first in every pair. SaveWeights rejects pairs
                 // whose first id is larger than the second.
                 var plans = Context.Plans.Where(p => p.Project.Id == node.Project.Id).OrderBy(p => p.Id).ToList();
-                var permutations = getPlanPermutations(plans, nwvm.WeightType != WeightType.Pairwise);
+                var permutations = getPlanPermutations(plans, nwvm.WeightType != WeightType.AHP);
                 foreach (var p in permutations) {
                     var planWeight = Context.PlanWeights
                         .FirstOrDefault(pw => pw.User.Id == user.Id && 
@@ -204,7 +204,7 @@ namespace PlanEvalWeb.Controllers {
                                               pw.Plan1.Id == p.Item1.Id && 
                                               pw.Plan2.Id == p.Item2.Id);
                     // Without a saved weight, pairwise starts at 4 and direct scoring starts at 0.
-                    var weight = planWeight == null ? (nwvm.WeightType == WeightType.Pairwise ? 4 : 0) : planWeight.Weight;
+                    var weight = planWeight == null ? (nwvm.WeightType == WeightType.AHP ? 4 : 0) : planWeight.Weight;
                     var wvm = new WeightViewModel {
                         ParentId = node.Id,
                         Node1 = new NodeValueViewModel {
@@ -228,11 +228,11 @@ namespace PlanEvalWeb.Controllers {
                 // Children are sorted by id for the same reason as plans, so Node1 always has the
                 // lower id.
                 var nodes = Context.Nodes.Where(n => n.Project.Id == node.Project.Id && n.Parent.Id == node.Id).OrderBy(n => n.Id).ToList();
-                var permutations = getNodePermutations(nodes, nwvm.WeightType != WeightType.Pairwise);
+                var permutations = getNodePermutations(nodes, nwvm.WeightType != WeightType.AHP);
                 foreach(var n in permutations) {
                     var nw = Context.NodeWeights
                               .FirstOrDefault(pw => pw.User.Id == user.Id && pw.Node1.Id == n.Item1.Id && pw.Node2.Id == n.Item2.Id);
-                    var weight = nw == null ? (nwvm.WeightType == WeightType.Pairwise ? 4 : 0) : nw.Weight;
+                    var weight = nw == null ? (nwvm.WeightType == WeightType.AHP ? 4 : 0) : nw.Weight;
                     var wvm = new WeightViewModel {
                         ParentId = node.Id,
                         Node1 = new NodeValueViewModel {

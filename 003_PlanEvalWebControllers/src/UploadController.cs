@@ -36,7 +36,7 @@ namespace PlanEvalWeb.Controllers
 				return new EmptyResult();
 			}
 			User user = SignInManager.UserManager.FindByName(email);
-			if (!SignInManager.UserManager.IsInRole(user.Id, "Administrators"))
+			if (!SignInManager.UserManager.IsInRole(user.Id, "admin"))
 			{
 				Response.StatusCode = 403;
 				return new EmptyResult();

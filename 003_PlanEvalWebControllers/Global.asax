@@ -1,0 +1,1 @@
+<%@ Application Inherits="PlanEvalWeb.MvcApplication" Language="C#" %>
