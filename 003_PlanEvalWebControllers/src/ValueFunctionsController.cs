@@ -75,7 +75,7 @@ namespace PlanEvalWeb.Controllers
         /// </summary>
         private bool checkValidity(Project project, string functionName, User user, out ActionResult actionResult)
         {
-            functionName = functionName.Trim();
+            functionName = functionName?.Trim();
             if (String.IsNullOrWhiteSpace(functionName))
             {
                 actionResult = Json(new { ErrorCode = 4, Id = -1 });
@@ -259,7 +259,7 @@ namespace PlanEvalWeb.Controllers
             }
 
 
-            Context.SaveChangesAsync();
+            Context.SaveChanges();
             return Json(new { Success = true, Error = string.Empty });
         }
 
