@@ -39,7 +39,7 @@ namespace PlanEvalWeb.Tests
                 var refused = Request(new AccountController(), null);
                 Assert.IsType<ViewResult>(refused.Login(wrong[0], wrong[1], null));
                 Assert.False(refused.ModelState.IsValid);
-                Assert.Equal(0, refused.Response.Cookies.Count);
+                Assert.Empty(refused.Response.Cookies);
             }
         }
 

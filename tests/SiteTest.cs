@@ -62,7 +62,10 @@ namespace PlanEvalWeb.Tests
                 : new ClaimsIdentity(new[] { new Claim(ClaimTypes.NameIdentifier, userId) }, "ApplicationCookie")));
             http.Setup(h => h.Items).Returns(new Hashtable());
             http.Setup(h => h.Request.Headers).Returns(headers ?? new NameValueCollection());
-            http.Setup(h => h.Request.InputStream).Returns(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(body ?? "")));
+            var stream = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(body ?? ""));
+            // MVC has read a JSON body before the action's binder runs.
+            stream.Seek(0, SeekOrigin.End);
+            http.Setup(h => h.Request.InputStream).Returns(stream);
             if (files != null)
             {
                 http.Setup(h => h.Request.Files).Returns(files);
