@@ -65,6 +65,7 @@ namespace PlanEvalWeb.Tests
             Assert.Equal(1 / 6.0, (double)linear["trendLine"][4]["y"], 9);
             Assert.Equal(2 / 3.0, (double)linear["yValues"][0]["yValue"], 9);
             Assert.Equal("[]", Json(functions(Planner).Interpolate(7, "1", "f", FunctionType.Polynomial, 0, 100, points(0, 0))));
+            Assert.Equal("[]", Json(functions(Admin).Interpolate(7, "1", "f", FunctionType.Polynomial, 0, 100, points(0, 0, 50, 1, 100, 0.5))));
         }
 
         [Fact]

@@ -312,9 +312,9 @@ namespace PlanEvalWeb.Controllers {
         }
 
         public ActionResult GetTable(int parentNode, string plans) {
-            // Removes trailing commas so Split produces no empty item for int.Parse. Empty items
-            // in the middle of the list, or a list that is only commas, still reach int.Parse.
-            while (plans.EndsWith(","))
+            // Removes trailing commas; Split drops empty items too, so a missing or empty list
+            // gives an empty table.
+            while (plans != null && plans.EndsWith(","))
             {
                 plans = plans.Substring(0, plans.Length - 1);
             }
@@ -334,7 +334,7 @@ namespace PlanEvalWeb.Controllers {
             var projectId = node.Project.Id;
             // Keeps only plan ids that belong to this node's project, so plans from other projects
             // are left out of the table.
-            var planIds = plans.Split(',').Select(int.Parse)
+            var planIds = (plans ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse)
                 .Where(i => Context.Plans.Any(p => p.Id == i && p.Project.Id == projectId))
                 .ToArray();
 

@@ -61,7 +61,7 @@ namespace PlanEvalWeb.Controllers
             var valueFunction = new ValueFunction
             {
                 FunctionType = DefaultValueFunctionType,
-                Name = name,
+                Name = name.Trim(),
                 Project = project,
                 User = user
             };
@@ -110,7 +110,9 @@ namespace PlanEvalWeb.Controllers
         public ActionResult Interpolate(int nodeId, string id, string name, FunctionType type, double minX, double maxX, List<JsonPoint> points)
         {
             var returnPoints = new List<object>();
-            if (points == null || points.Count < 2)
+            var helper = new PlanEvalDbHelper(Context);
+            var node = helper.GetNode(nodeId);
+            if (points == null || points.Count < 2 || node == null || !helper.GetAllNodeGuidsForUser(User.Identity).Contains(node.Guid))
             {
                 return Json(returnPoints);
             }
@@ -184,7 +186,7 @@ namespace PlanEvalWeb.Controllers
                     {
                         int id = int.Parse(json.id);
                         valueFunction = Context.ValueFunctions.Find(id);
-                        if (valueFunction.User.Id != user.Id)
+                        if (valueFunction?.User.Id != user.Id)
                         {
                             return Json(new { Success = false, Error = "Value function with id " + id + " does not belong to this user" });
                         }
