@@ -312,13 +312,6 @@ namespace PlanEvalWeb.Controllers {
         }
 
         public ActionResult GetTable(int parentNode, string plans) {
-            // Removes trailing commas; Split drops empty items too, so a missing or empty list
-            // gives an empty table.
-            while (plans != null && plans.EndsWith(","))
-            {
-                plans = plans.Substring(0, plans.Length - 1);
-            }
-
             var node = Context.Nodes.Find(parentNode);
             // Tables are built only for the series value types. Projection and Budget are included
             // here, although EditNode shows only their first value.
@@ -333,7 +326,8 @@ namespace PlanEvalWeb.Controllers {
 
             var projectId = node.Project.Id;
             // Keeps only plan ids that belong to this node's project, so plans from other projects
-            // are left out of the table.
+            // are left out of the table. Split drops empty items (trailing commas, blanks between
+            // commas), so a missing or empty list gives an empty table.
             var planIds = (plans ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse)
                 .Where(i => Context.Plans.Any(p => p.Id == i && p.Project.Id == projectId))
                 .ToArray();
