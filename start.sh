@@ -2,7 +2,7 @@
 # Serves the site on http://127.0.0.1:8080/ with fastcgi-mono-server4 behind nginx; Ctrl-C stops both.
 set -e
 cd "$(dirname "$0")"
-WEB=$PWD/003_PlanEvalWebControllers
+WEB=$PWD/PlanEvalWeb
 [ -f "$WEB/bin/PlanEvalWeb.dll" ] || dotnet build "$WEB/PlanEvalWeb.csproj"
 RUN=$(mktemp -d)
 cat > "$RUN/nginx.conf" <<CONF
@@ -17,7 +17,7 @@ http {
     server {
         listen 127.0.0.1:8080;
         root $WEB;
-        location ~ ^/(bin|obj|src|App_Data)/|\.(cshtml|cs|csproj)$ { return 403; }
+        location ~ ^/(bin|obj|App_Data)/|\.(cshtml|cs|csproj)$ { return 403; }
         location / {
             fastcgi_pass 127.0.0.1:9000;
             include /etc/nginx/fastcgi_params;

@@ -19,7 +19,7 @@ namespace PlanEvalWeb.Tests
 {
     /// <summary>
     /// Each test runs on a fresh database made by the automatic migrations and filled with stubs/sample-data.sql,
-    /// the data the jobs are run on: the planner reaches project 1 (AHP; nodes 1-5, plans 1-3) through their own
+    /// the site's sample data: the planner reaches project 1 (AHP; nodes 1-5, plans 1-3) through their own
     /// Permissions and project 2 (DirectPoint objectives, ValueFunction plans; nodes 6-8, plans 4-5) through a group.
     /// The admin has no project.
     /// </summary>
