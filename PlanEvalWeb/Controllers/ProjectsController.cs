@@ -29,7 +29,7 @@ namespace PlanEvalWeb.Controllers {
                 return PartialView("_NodesPartial", getNodes(id));
             }
 
-            if(new PlanEvalDbHelper(Context).GetUserProjects(User.Identity) == null) {
+            if(_helper.GetUserProjects(User.Identity) == null) {
                 return View(new ProjectPageViewModel() {
                     Nodes = null,
                     Projects = null
@@ -523,10 +523,10 @@ namespace PlanEvalWeb.Controllers {
             var newEntry = false;
             // The matched row has both plans set, so a value-function row with null plans is never
             // overwritten here.
-            var planWeight = Context.PlanWeights.FirstOrDefault(nw => nw.Plan1.Id == plan1.Id &&
-                                                                    nw.Plan2.Id == plan2.Id &&
-                                                                    nw.Parent.Id == parent.Id &&
-                                                                    nw.User.Id == user.Id);
+            var planWeight = Context.PlanWeights.FirstOrDefault(pw => pw.Plan1.Id == plan1.Id &&
+                                                                    pw.Plan2.Id == plan2.Id &&
+                                                                    pw.Parent.Id == parent.Id &&
+                                                                    pw.User.Id == user.Id);
             if(planWeight == null) {
                 planWeight = new PlanWeight();
                 newEntry = true;

@@ -223,11 +223,11 @@ namespace PlanEvalWeb.Controllers
 
             // then save the weighting, i.e. PlanWeight:
             // first, find all PlanWeights for this node and user
-            var forNonLeafNodes =
+            var valueFunctionWeights =
                 Context.PlanWeights
                     .Where(pw => pw.Parent.Id == node.Id && pw.User.Id == user.Id && pw.Plan1 == null && pw.Plan2 == null)
                     .ToList();
-            Context.PlanWeights.RemoveRange(forNonLeafNodes);
+            Context.PlanWeights.RemoveRange(valueFunctionWeights);
 
             if (selectedFunc != null)
             {
@@ -267,10 +267,9 @@ namespace PlanEvalWeb.Controllers
 
         private IList<JsonPoint> getPoints(int functionId)
         {
-            var points = Context.ValueFunctionPoints.Where(p => p.ValueFunction.Id == functionId).ToList()
+            return Context.ValueFunctionPoints.Where(p => p.ValueFunction.Id == functionId).ToList()
                 .Select(p => new JsonPoint() { x = p.X, y = p.Y })
                 .ToList();
-            return points;
         }
     }
 
