@@ -544,7 +544,7 @@ namespace PlanEvalWeb.Controllers {
         }
 
         private bool canAccessNode(Node node) {
-            return node != null && _helper.GetAllNodeGuidsForUser(User.Identity).Contains(node.Guid);
+            return _helper.CanAccessNode(User.Identity, node);
         }
 
         /// <summary>

@@ -111,8 +111,7 @@ namespace PlanEvalWeb.Controllers
         {
             var returnPoints = new List<object>();
             var helper = new PlanEvalDbHelper(Context);
-            var node = helper.GetNode(nodeId);
-            if (points == null || points.Count < 2 || node == null || !helper.GetAllNodeGuidsForUser(User.Identity).Contains(node.Guid))
+            if (points == null || points.Count < 2 || !helper.CanAccessNode(User.Identity, helper.GetNode(nodeId)))
             {
                 return Json(returnPoints);
             }

@@ -53,6 +53,13 @@ namespace PlanEvalWeb.Utilities {
             return getPermissions(identity).SelectMany(p => p.Nodes).Select(n => n.Guid).Distinct().ToList();
         }
 
+        /// <summary>
+        /// False for a missing node and for a node outside the user's Permissions.
+        /// </summary>
+        public bool CanAccessNode(IIdentity identity, Node node) {
+            return node != null && GetAllNodeGuidsForUser(identity).Contains(node.Guid);
+        }
+
         public Node GetNode(int id) {
             return _context.Nodes.Find(id);
         }
